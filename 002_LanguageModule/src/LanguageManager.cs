@@ -3,9 +3,9 @@
  * LanguageType to a culture code, a string-resource XAML file, or both. SetLanguage is the fullest
  * path: it sets the calling thread's cultures, swaps a merged resource dictionary and updates the
  * Language of each window passed in. ChangeLanguage5 only appends a dictionary, ChangeLanguage
- * only sets thread cultures, and SwitchLanguage also sets the default cultures for new threads and
- * the main window's Language. Every mapping sends ko_KR to Korean and any other value, None
- * included, to English.
+ * only sets thread cultures, and SwitchLanguage replaces the Loc- string dictionary, then also sets
+ * the default cultures for new threads and the main window's Language. Every mapping sends ko_KR to
+ * Korean and any other value, None included, to English.
  */
 using System;
 using System.Collections.Generic;
@@ -172,13 +172,13 @@ namespace LanguageModule
         /// <param name="changeType">다국어 타입</param>
         public void SwitchLanguage(LanguageType changeType)
         {
-            GetLocXAMLFilePath(changeType);
+            SetLanguageResourceDictionary(GetLocXAMLFilePath(changeType));
 
             String cultureCode = "en-us";
 
             // String.Equals is ordinal and case-sensitive, so the early return happens only when
-            // the current culture's Name matches en-us exactly, and it runs before changeType is
-            // read.
+            // the current culture's Name matches en-us exactly, and it runs after the dictionary
+            // swap but before changeType picks the culture.
             if (CultureInfo.CurrentCulture.Name.Equals(cultureCode))
             {
                 return;

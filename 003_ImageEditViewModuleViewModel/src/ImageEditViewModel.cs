@@ -2286,12 +2286,12 @@ namespace ImageEditViewModule.ViewModel
                 switch (rotateType)
                 {
                     case RotationType.RotateLeft90:
-                        changeAngle = Rotation(changeAngle);
+                        changeAngle = Rotation(changeAngle, false);
                         isAngleChanged = true;
                         break;
 
                     case RotationType.RotateRight90:
-                        changeAngle = Rotation(changeAngle, false);
+                        changeAngle = Rotation(changeAngle);
                         isAngleChanged = true;
                         break;
 
