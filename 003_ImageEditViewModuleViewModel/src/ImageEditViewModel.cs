@@ -1747,7 +1747,8 @@ namespace ImageEditViewModule.ViewModel
                     break;
 
                 case MouseDragType.LeftPress:
-                    // Requires _editor, which exists only while crop mode is active.
+                    // _editor exists only while crop mode is active; a save clears it.
+                    if (_editor == null) break;
                     if (!_editor.IsCropAreaCreated)
                     {
                         _editor.CreateCropView(point);
@@ -1759,6 +1760,7 @@ namespace ImageEditViewModule.ViewModel
                     break;
 
                 case MouseDragType.LeftDrag:
+                    if (_editor == null) break;
                     _editor.MoveCropEditor(point);
                     break;
 
