@@ -193,9 +193,9 @@ namespace WebServerModule
                 if (this._serverError != ServerErrorType.None)
                     return null;
 
-                // searchValue goes into the keyword query value as given, without URL encoding.
+                // searchValue is URL-encoded into the keyword query value.
                 string requestUrl = string.Format(WebConnectUtility.
-                    GetOneClickConnectStr(this._serverUrl, OneClickConnectType.SearchPatient), searchValue);
+                    GetOneClickConnectStr(this._serverUrl, OneClickConnectType.SearchPatient), Uri.EscapeDataString(searchValue));
 
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(requestUrl);
                 request.Proxy = null;
@@ -251,7 +251,7 @@ namespace WebServerModule
                 // Uses the same keyword query as the name search, so the server can return several
                 // matches.
                 string requestUrl = string.Format(WebConnectUtility.
-                    GetOneClickConnectStr(this._serverUrl, OneClickConnectType.SearchPatient), chartNum);
+                    GetOneClickConnectStr(this._serverUrl, OneClickConnectType.SearchPatient), Uri.EscapeDataString(chartNum));
 
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(requestUrl);
                 request.Proxy = null;
@@ -301,14 +301,17 @@ namespace WebServerModule
                 int readByte = 0;
                 byte[] buffer = new byte[1024 * 4];
                 StringBuilder strBuilder = new StringBuilder();
+                Decoder decoder = Encoding.UTF8.GetDecoder();
+                char[] chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
                 // Reads 4096-byte blocks until Read returns 0; on 0, continue jumps to the loop
-                // test, which ends the loop, so an empty block is never appended.
+                // test, which ends the loop, so an empty block is never appended. The decoder keeps a
+                // character split at a block edge until its last bytes arrive.
                 do
                 {
                     readByte = resStream.Read(buffer, 0, buffer.Length);
                     if (readByte == 0)
                         continue;
-                    temp = Encoding.UTF8.GetString(buffer, 0, readByte);
+                    temp = new string(chars, 0, decoder.GetChars(buffer, 0, readByte, chars, 0));
                     strBuilder.Append(temp);
                 } while (readByte > 0);
                 return strBuilder.ToString();

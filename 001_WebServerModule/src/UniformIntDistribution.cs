@@ -25,6 +25,6 @@ public class UniformIntDistribution
 	public int Next()
 	{
 		// Example: with min 1, max 6 and a raw value of 20, 20 % 6 = 2, so the result is 3.
-		return (int)((long)(mt.NextUInt64() % (ulong)(long)(max - min + 1)) + min);
+		return (int)((long)(mt.NextUInt64() % (ulong)((long)max - min + 1)) + min);
 	}
 }

@@ -237,12 +237,10 @@ namespace WebServerModule
                     return serverUrl + SEARCHSTUDY;
                 case ConnectType.SearchStudyByPatienUID:
                     return serverUrl + SEARCHSTUDYBYPATIENID;
-                // This case returns the query_uid path whose parameter is series_uid.
                 case ConnectType.SearchStudyByStudyUID:
-                    return serverUrl + GETSTUDYUIDBYSERIESUID;
-                // This case returns the study get-by-uid path.
-                case ConnectType.SearchStudyBySeriesUID:
                     return serverUrl + SEARCHSTUDYBYUID;
+                case ConnectType.SearchStudyBySeriesUID:
+                    return serverUrl + GETSTUDYUIDBYSERIESUID;
                 case ConnectType.DeleteStudy:
                     return serverUrl + DELETESTUDY;
 
@@ -371,14 +369,17 @@ namespace WebServerModule
                 int readByte = 0;
                 byte[] buffer = new byte[1024 * 4];
                 StringBuilder strBuilder = new StringBuilder();
+                Decoder decoder = Encoding.UTF8.GetDecoder();
+                char[] chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
                 // Reads until Read returns 0, decoding each block of up to 4096 bytes as UTF-8 and
-                // appending it to the builder.
+                // appending it to the builder. The decoder keeps a character split at a block edge
+                // until its last bytes arrive.
                 do
                 {
                     readByte = resStream.Read(buffer, 0, buffer.Length);
                     if (readByte == 0)
                         continue;
-                    temp = Encoding.UTF8.GetString(buffer, 0, readByte);
+                    temp = new string(chars, 0, decoder.GetChars(buffer, 0, readByte, chars, 0));
                     strBuilder.Append(temp);
                 } while (readByte > 0);
                 return strBuilder.ToString();

@@ -1008,9 +1008,8 @@ namespace ImageEditViewModule.ViewModel
                     height = image.Height;
                 }
 
-                // This marks the buffer as Pbgra32 for display and saving, even though the decoded
-                // pixels are straight Bgra32.
-                _imagePixelFormat = PixelFormats.Pbgra32;
+                // The decoded pixels are straight Bgra32, so display and saving read them as such.
+                _imagePixelFormat = PixelFormats.Bgra32;
 
                 OriginImageWidth = width;
                 OriginImageHeight = height;
@@ -1146,6 +1145,7 @@ namespace ImageEditViewModule.ViewModel
             }
 
             Angle = angle;
+            ImageChanged();
         }
 
         #region Undo & Redo
@@ -2018,9 +2018,9 @@ namespace ImageEditViewModule.ViewModel
 
         private void SaveCurrentImage()
         {
-            // The raw snapshot file is not added to _tempEditFileList, so Dispose does not delete
-            // it.
+            // The raw snapshot file is added to _tempEditFileList, so Dispose deletes it.
             string saveFile = CommonUtility.GetNextFileName(_editImagePath, "raw");
+            _tempEditFileList.Add(saveFile);
 
             BitmapSource bitmapsource = BitmapSource.Create(OriginImageWidth, OriginImageHeight
                                                             , DpiX, DpiY
@@ -2501,8 +2501,13 @@ namespace ImageEditViewModule.ViewModel
                 {
                     case ProgramMode.SDi:
                         // In SDi mode, when nothing changed, the method returns with closeWindow
-                        // still true, and no dialog or copy runs.
-                        if (!ImageModified()) return;
+                        // still true and no dialog; a copy saved by the save button goes to the
+                        // edit path.
+                        if (!ImageModified())
+                        {
+                            CopyImageResult(false);
+                            return;
+                        }
 
                         SaveImageForOne2_1(true, out closeWindow);
                         break;
@@ -2518,6 +2523,8 @@ namespace ImageEditViewModule.ViewModel
             catch (Exception ex)
             {
                 Log.Error(ex);
+                // A failed save keeps the window open, so the edits are not lost.
+                closeWindow = false;
             }
         }
         public void SaveImageForOne2_1(bool canCanceled, out bool closeWindow)
@@ -2554,6 +2561,7 @@ namespace ImageEditViewModule.ViewModel
                 {
                     case ImageEditSaveType.CloseWithoutSaving:
                         ImageEditConfigModel.Handle.AppExitCode = ExitCodeType.No_Mea;
+                        CopyImageResult(false);
                         break;
                     case ImageEditSaveType.Measurement:
                         ImageEditConfigModel.Handle.AppExitCode = ExitCodeType.Measure;
@@ -2570,6 +2578,7 @@ namespace ImageEditViewModule.ViewModel
             catch (Exception ex)
             {
                 Log.Error(ex);
+                closeWindow = false;
             }
         }
 
@@ -3126,8 +3135,8 @@ namespace ImageEditViewModule.ViewModel
             {
                 // 1. ImageSource를 BitmapSource로 캐스팅
                 BitmapSource originalBitmapSource = imageSource as BitmapSource;
-                // A non-bitmap source throws, and the catch below only logs it, so no file is
-                // written.
+                // A non-bitmap source throws, and the catch below logs it and passes it on, so no
+                // file is written.
                 if (!(imageSource is BitmapSource))
                 {
                     throw new ArgumentException("ImageSource가 BitmapSource가 아닙니다.");
@@ -3149,6 +3158,7 @@ namespace ImageEditViewModule.ViewModel
             catch (Exception ex)
             {
                 Log.Error(ex);
+                throw;
             }
         }
 
@@ -3171,6 +3181,7 @@ namespace ImageEditViewModule.ViewModel
             catch (Exception ex)
             {
                 Log.Error(ex);
+                throw;
             }
         }
 

@@ -28,6 +28,12 @@ namespace WebServerModule.Tests
                 Assert.Null(connector.SearchPatientByChartNum("100"));
                 Assert.Equal(ServerErrorType.None, connector.ServerError);
             }
+            using (var server = StubServer.StartOnFreePort(WebConnectUtilityTests.LongNameDataFile()))
+            {
+                var connector = new OneClickConnector();
+                Assert.True(connector.ConnectToOneClickServer("127.0.0.1", server.Port.ToString()));
+                Assert.Equal(WebConnectUtilityTests.LongName, connector.SearchPatientByNameOrChartNum("가").Single().pntname);
+            }
         }
 
         [Fact]

@@ -36,6 +36,9 @@ namespace WebServerModule.Tests
                 int expected = (int)(raw.NextUInt64() % 7) - 3;
                 Assert.Equal(expected, dist.Next());
             }
+            // A range wider than int still maps into min..max.
+            var full = new UniformIntDistribution(new MersenneTwister64(1), int.MinValue, int.MaxValue);
+            Assert.Equal((int)((long)(new MersenneTwister64(1).NextUInt64() % 4294967296UL) + int.MinValue), full.Next());
         }
     }
 }

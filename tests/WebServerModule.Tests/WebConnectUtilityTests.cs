@@ -15,6 +15,15 @@ namespace WebServerModule.Tests
 
         public void Dispose() => _server.Dispose();
 
+        internal static readonly string LongName = new string('가', 3000);
+
+        internal static string LongNameDataFile()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(path, "{\"patients\":[{\"pntuid\":\"4004\",\"pntname\":\"" + LongName + "\"}]}");
+            return path;
+        }
+
         [Fact]
         public void ConnectStrings_AppendPathToBase_AndUnknownTypeThrows()
         {
@@ -22,6 +31,10 @@ namespace WebServerModule.Tests
                 WebConnectUtility.GetConnectStr("http://h/", ConnectType.SearchPatientByChart));
             Assert.Equal("http://h/REST/accept/interface?sdate={0}",
                 WebConnectUtility.GetOneClickConnectStr("http://h/", OneClickConnectType.SearchByDate));
+            Assert.Equal("http://h/study/json/get/uid/{0}",
+                WebConnectUtility.GetConnectStr("http://h/", ConnectType.SearchStudyByStudyUID));
+            Assert.Equal("http://h/query_uid/json/get/study_uid?series_uid={0}",
+                WebConnectUtility.GetConnectStr("http://h/", ConnectType.SearchStudyBySeriesUID));
             Assert.Throws<NotImplementedException>(() => WebConnectUtility.GetConnectStr("http://h/", (ConnectType)999));
             Assert.Throws<NotImplementedException>(() => WebConnectUtility.GetOneClickConnectStr("http://h/", (OneClickConnectType)999));
         }
@@ -35,6 +48,9 @@ namespace WebServerModule.Tests
             Assert.DoesNotContain("Kim Minsu", byName);
             Assert.Contains("\"1001\"", WebConnectUtility.GetJsonData(Url, ConnectType.SearchPatientByChart, "1001"));
             Assert.DoesNotContain("10012", WebConnectUtility.GetJsonData(Url, ConnectType.SearchPatientByChart, "1001"));
+            // Korean text of 3 bytes a character spans the 4096-byte block edges.
+            using (var server = StubServer.StartOnFreePort(LongNameDataFile()))
+                Assert.Contains(LongName, WebConnectUtility.GetJsonData(string.Format("http://127.0.0.1:{0}/", server.Port), ConnectType.SearchPatientAll));
         }
 
         [Fact]
