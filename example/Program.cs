@@ -1,5 +1,5 @@
 /*
- * Short example of part 001's callers: dotnet run --project example -- <host> <port>
+ * Short example of WebServerModule's callers: dotnet run --project example -- <host> <port>
  * (start the stand-in in stubs/ServerStub first).
  */
 using System;

@@ -1,5 +1,5 @@
 /*
- * Stand-in for the two outside servers that part 001 talks to: the waiting-room board (receipt)
+ * Stand-in for the two outside servers that WebServerModule talks to: the waiting-room board (receipt)
  * server and the patient GET paths of the imaging web server. It listens on this machine only and
  * answers from the patients and receipts of stubs/data.json, filtered by each request.
  */
