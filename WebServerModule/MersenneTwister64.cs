@@ -15,9 +15,9 @@ public class MersenneTwister64
 {
 	private const int N = 312;
 	private const int M = 156;
-	private const ulong MATRIX_A = 13043109905998158313UL;
-	private const ulong UPPER_MASK = 18446744071562067968UL;
-	private const ulong LOWER_MASK = 2147483647UL;
+	private const ulong MATRIX_A = 0xB5026F5AA96619E9UL;
+	private const ulong UPPER_MASK = 0xFFFFFFFF80000000UL;
+	private const ulong LOWER_MASK = 0x7FFFFFFFUL;
 	ulong[] mt = new ulong[N];
 	/// <summary>
 	/// Zero at start, so the first call regenerates the table before reading.

@@ -118,7 +118,6 @@ namespace WebServerModule
         /// </summary>
         public List<OneClickReceiptPatientData> GetPatientReceiptList(DateTime dateTime)
         {
-            string jsonData = string.Empty;
             List<OneClickReceiptPatientData> receiptPatients = null;
             HttpWebResponse response = null;
             try
@@ -146,9 +145,9 @@ namespace WebServerModule
                 {
                     try
                     {
-                        OneClickReceiptPatientData temp =
+                        OneClickReceiptPatientData receiptPatient =
                             JsonConvert.DeserializeObject<OneClickReceiptPatientData>(Convert.ToString(p));
-                        receiptPatients.Add(temp);
+                        receiptPatients.Add(receiptPatient);
                     }
                     catch (Exception ex)
                     {
@@ -178,7 +177,6 @@ namespace WebServerModule
         /// </summary>
         public List<OneClickPatientData> SearchPatientByNameOrChartNum(string searchValue)
         {
-            string jsonData = string.Empty;
             List<OneClickPatientData> patients = null;
             HttpWebResponse response = null;
             try
@@ -209,12 +207,12 @@ namespace WebServerModule
                     // The Return member is converted to JSON text and parsed as
                     // OneClickPatientDataResult; patients stays null when there is no ReturnObject
                     // or the status is not 200.
-                    object result = Convert.ToString(dyData.Return);
-                    var temp = JsonConvert.DeserializeObject<OneClickPatientDataResult>(Convert.ToString(result));
-                    if (temp != null && temp.ReturnObject != null)
+                    string result = Convert.ToString(dyData.Return);
+                    var jsonResult = JsonConvert.DeserializeObject<OneClickPatientDataResult>(result);
+                    if (jsonResult != null && jsonResult.ReturnObject != null)
                     {
                         patients = new List<OneClickPatientData>();
-                        patients.AddRange(temp.ReturnObject);
+                        patients.AddRange(jsonResult.ReturnObject);
                     }
                 }
                 return patients;
@@ -237,7 +235,6 @@ namespace WebServerModule
         /// </summary>
         public OneClickPatientData SearchPatientByChartNum(string chartNum)
         {
-            string jsonData = string.Empty;
             List<OneClickPatientData> patients = null;
             HttpWebResponse response = null;
             try
@@ -262,12 +259,12 @@ namespace WebServerModule
 
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
-                    object result = Convert.ToString(dyData.Return);
-                    var jsonReult = JsonConvert.DeserializeObject<OneClickPatientDataResult>(Convert.ToString(result));
-                    if (jsonReult != null && jsonReult.ReturnObject != null)
+                    string result = Convert.ToString(dyData.Return);
+                    var jsonResult = JsonConvert.DeserializeObject<OneClickPatientDataResult>(result);
+                    if (jsonResult != null && jsonResult.ReturnObject != null)
                     {
                         patients = new List<OneClickPatientData>();
-                        patients.AddRange(jsonReult.ReturnObject);
+                        patients.AddRange(jsonResult.ReturnObject);
                     }
                     // Keeps only the patient whose pntuid equals chartNum exactly, and
                     // FirstOrDefault gives null when none match; for example, searching 123 when
@@ -297,7 +294,6 @@ namespace WebServerModule
         {
             try
             {
-                string temp = null;
                 int readByte = 0;
                 byte[] buffer = new byte[1024 * 4];
                 StringBuilder strBuilder = new StringBuilder();
@@ -311,8 +307,7 @@ namespace WebServerModule
                     readByte = resStream.Read(buffer, 0, buffer.Length);
                     if (readByte == 0)
                         continue;
-                    temp = new string(chars, 0, decoder.GetChars(buffer, 0, readByte, chars, 0));
-                    strBuilder.Append(temp);
+                    strBuilder.Append(chars, 0, decoder.GetChars(buffer, 0, readByte, chars, 0));
                 } while (readByte > 0);
                 return strBuilder.ToString();
             }

@@ -365,7 +365,6 @@ namespace WebServerModule
                 response = GetJsonDataCode(serverUrl, connectType, key1, key2, key3);
                 Stream resStream = response.GetResponseStream();
                 //針對中文編碼處理
-                string temp = null;
                 int readByte = 0;
                 byte[] buffer = new byte[1024 * 4];
                 StringBuilder strBuilder = new StringBuilder();
@@ -379,8 +378,7 @@ namespace WebServerModule
                     readByte = resStream.Read(buffer, 0, buffer.Length);
                     if (readByte == 0)
                         continue;
-                    temp = new string(chars, 0, decoder.GetChars(buffer, 0, readByte, chars, 0));
-                    strBuilder.Append(temp);
+                    strBuilder.Append(chars, 0, decoder.GetChars(buffer, 0, readByte, chars, 0));
                 } while (readByte > 0);
                 return strBuilder.ToString();
             }
