@@ -1408,7 +1408,7 @@ namespace ImageEditViewModule.ViewModel
                     UnSelectOverlay();
                     return;
                 case MouseDragType.MiddleRelease:
-                    PannigWidthWheel(point, subType);
+                    PanningWithWheel(point, subType);
                     return;
                 default:
                     break;
@@ -1429,7 +1429,7 @@ namespace ImageEditViewModule.ViewModel
                     break;
 
                 case OverlayType.FineRotation:
-                    FinRotation(point, type);
+                    FineRotation(point, type);
                     break;
 
                 case OverlayType.Zoom:
@@ -1447,7 +1447,7 @@ namespace ImageEditViewModule.ViewModel
             SelectedOverlay = OverlayType.None;
         }
 
-        private void PannigWidthWheel(Point point, MouseDragType? type)
+        private void PanningWithWheel(Point point, MouseDragType? type)
         {
             if (!type.HasValue) return;
             // Middle-button panning is off in crop and fine rotation, where the mouse drives the
@@ -1652,7 +1652,7 @@ namespace ImageEditViewModule.ViewModel
 
         #region FineRotation
 
-        private void FinRotation(Point point, MouseDragType type)
+        private void FineRotation(Point point, MouseDragType type)
         {
             switch (type)
             {
@@ -2389,8 +2389,6 @@ namespace ImageEditViewModule.ViewModel
         {
             try
             {
-                ScaleTransform scaleTransform = new ScaleTransform();
-
                 // 현재 마우스 좌표 계산 ( 이미지 scale, 마우스 좌표의 각각의 x, y, 초기 이미지 좌표 )
                 Point relativPosition = ImageUtility.RelativePosition(mousePosition, ImageScale, ImgLeft, ImgTop);
 
@@ -2398,16 +2396,11 @@ namespace ImageEditViewModule.ViewModel
                 // zoom without limit.
                 double tempScale = ImageScale * zoomFactor;
 
-                scaleTransform.ScaleX = tempScale;
-                scaleTransform.ScaleY = tempScale;
-
-                Point changePosition = mousePosition;
-
                 ImageScale = tempScale;
                 // Keeps the image point under the mouse fixed. The new left edge is the mouse X
                 // minus that point's offset at the new scale.
-                ImgLeft = changePosition.X - (relativPosition.X * ImageScale);
-                ImgTop = changePosition.Y - (relativPosition.Y * ImageScale);
+                ImgLeft = mousePosition.X - (relativPosition.X * ImageScale);
+                ImgTop = mousePosition.Y - (relativPosition.Y * ImageScale);
 
                 ImageWidth = ImageScale * OriginImageWidth;
                 ImageHeight = ImageScale * OriginImageHeight;
@@ -2836,7 +2829,7 @@ namespace ImageEditViewModule.ViewModel
                 // keep transparency through rotation and crop.
                 if (Path.GetExtension(_originImgPath).ToLowerInvariant() == ".png")
                 {
-                    SaveAnglePngImage2(imageSource, angle, originWidth, originHeight, tempFilePath, isCropped);
+                    SaveRotatedPngImage(imageSource, angle, originWidth, originHeight, tempFilePath, isCropped);
                 }
                 else
                 {
@@ -2965,12 +2958,11 @@ namespace ImageEditViewModule.ViewModel
         {
             try
             {
-                var buffer = _originPixel;
                 // 그리기
                 BitmapSource source = BitmapSource.Create(width, height
                                                         , DpiX, DpiY
                                                         , _imagePixelFormat, null
-                                                        , buffer
+                                                        , _originPixel
                                                         , ImageStride);
 
 
@@ -3005,7 +2997,6 @@ namespace ImageEditViewModule.ViewModel
                 renderTargetBitmap.Freeze();
                 source = null;
                 renderTargetBitmap = null;
-                buffer = null;
             }
             catch (Exception ex)
             {
@@ -3194,7 +3185,7 @@ namespace ImageEditViewModule.ViewModel
         /// <param name="height"></param>
         /// <param name="filePath"></param>
         /// <param name="isCropped"></param>
-        private void SaveAnglePngImage2(ImageSource imageSource, double angle, int width, int height,
+        private void SaveRotatedPngImage(ImageSource imageSource, double angle, int width, int height,
                                         string filePath, bool isCropped)
         {
             try
@@ -3209,17 +3200,14 @@ namespace ImageEditViewModule.ViewModel
                 }
                 else
                 {
-                    var buffer = _originPixel;
-
                     var source = BitmapSource.Create(width, height
                                                         , DpiX, DpiY
                                                         , _imagePixelFormat, null
-                                                        , buffer
+                                                        , _originPixel
                                                         , ImageStride);
 
                     bitmap = ImageUtility.ConvertToBitmap(source);
                     source.Freeze();
-                    buffer = null;
                 }
 
                 using (var tempBitmap = new Bitmap(bitmap))
