@@ -241,8 +241,8 @@ namespace LanguageModule
         {
             // inFile is treated as a relative URI, like the paths from GetLocXAMLFilePath, and the
             // XAML loads as soon as Source is set.
-            ResourceDictionary ContinentalDictionary = new ResourceDictionary();
-            ContinentalDictionary.Source = new Uri(inFile, UriKind.Relative);
+            ResourceDictionary langDictionary = new ResourceDictionary();
+            langDictionary.Source = new Uri(inFile, UriKind.Relative);
 
             // -1 means no localization dictionary has been found yet.
             int locDictionaryFoundIndex = -1;
@@ -266,14 +266,14 @@ namespace LanguageModule
 
             if (locDictionaryFoundIndex == -1)
             {
-                Application.Current.Resources.MergedDictionaries.Add(ContinentalDictionary);
+                Application.Current.Resources.MergedDictionaries.Add(langDictionary);
             }
             else
             {
                 // Replacing in place keeps the found dictionary's position and therefore its
                 // precedence; otherwise the new one is appended last, which gives it the highest
                 // precedence.
-                Application.Current.Resources.MergedDictionaries[locDictionaryFoundIndex] = ContinentalDictionary;
+                Application.Current.Resources.MergedDictionaries[locDictionaryFoundIndex] = langDictionary;
             }
         }
     }
